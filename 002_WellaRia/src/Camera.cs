@@ -171,9 +171,10 @@ namespace WellaRia
 
             Vector3 ab = SceneSphere.Center;
             Rot = (float)Math.Atan2((ab.X - temp.X), (ab.Z - temp.Z));
-            // Maps Atan2's (-π, π] result onto [0, 2π). For negative Rot the factor is 2, adding
-            // 2π; for positive Rot it is 0. E.g. -π/2 → 3π/2.
-            Rot += ((Rot - Math.Abs(Rot)) / Rot) * (float)Math.PI;
+            // Maps Atan2's (-π, π] result onto [0, 2π): a negative Rot gains 2π, so -π/2 → 3π/2,
+            // and 0 stays 0.
+            if (Rot < 0)
+                Rot += 2 * (float)Math.PI;
 
             //Lock rotations
             previousRotation = currentRotation;
@@ -240,7 +241,7 @@ namespace WellaRia
 
         public void ResetCamera()
         {
-            Position = StartPosition[camIndex];
+            Position = StartPosition[0];
             ViewMatrix = Matrix.CreateLookAt(Position, Vector3.Zero, Vector3.Up);
 
             ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(
@@ -298,7 +299,7 @@ namespace WellaRia
             // 150.
             Vector3 pos = new Vector3(
                 (float)(dist * Math.Cos((Math.PI / 180.0) * cam_yaw)),
-                winnerPosition.Y + height,
+                height,
                 (float)(dist * Math.Sin((Math.PI / 180.0) * cam_yaw)));
 
             if (MovementPercentage < 1.0f)

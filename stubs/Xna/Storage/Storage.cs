@@ -1,0 +1,30 @@
+// Stand-in for part of Microsoft XNA Framework 3.1: storage. A device is a folder under the system's
+// temporary folder, and a container is a folder inside it.
+using System;
+using System.IO;
+
+namespace Microsoft.Xna.Framework.Storage
+{
+    public class StorageDevice
+    {
+        internal StorageDevice() { }
+
+        /// <summary>The folder that holds the containers (stand-in only).</summary>
+        public static string RootDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "XnaStorage");
+
+        public StorageContainer OpenContainer(string titleName)
+        {
+            return new StorageContainer(Directory.CreateDirectory(System.IO.Path.Combine(RootDirectory, titleName)).FullName);
+        }
+    }
+
+    public class StorageContainer : IDisposable
+    {
+        internal StorageContainer(string path) { Path = path; }
+
+        public string Path { get; private set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose() { IsDisposed = true; }
+    }
+}
