@@ -67,7 +67,7 @@ namespace WellaRia
             {
                 // Work out the optimal velocity for particle spawning based on how
                 // fast the emitter has moved since the previous update.
-                Vector3 velocity = (newPosition - previousPosition);
+                Vector3 velocity = (newPosition - previousPosition) / elapsedTime;
 
                 float timeToSpend = timeLeftOver + elapsedTime;
                 // Leftover time is spent first, so currentTime starts behind the frame. With 0.03
