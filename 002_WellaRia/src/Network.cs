@@ -342,6 +342,8 @@ namespace WellaRia
             if (networkSession == null)
                 return;
             networkSession.Update();
+            if (networkSession == null)
+                return;
 
             // Simulated conditions are written every frame from the values given to the
             // constructor. For example, 100 becomes 100 ms.

@@ -128,8 +128,7 @@ namespace WellaRia
         public bool SignInGuideActive
         {
             get { return signInGuideActive; }
-            // The setter ignores the value and always stores false.
-            set { signInGuideActive = false; }
+            set { signInGuideActive = value; }
         }
         
       
