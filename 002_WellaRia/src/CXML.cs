@@ -9,7 +9,7 @@ namespace WellaRia
 {
     public static class CXML
     {
-        static bool pause = false;
+        static volatile bool pause = false;
         static String Path;
         static String Header;
         static String[] Fields;
@@ -24,6 +24,7 @@ namespace WellaRia
             Path = path;
             Header = header;
             Fields = fields;
+            Data = new List<String[]>();
 
             pause = true;
             IAsyncResult result = Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, new AsyncCallback(EndShowStorageDeviceSelector), null);
@@ -82,7 +83,7 @@ namespace WellaRia
                     {
                         if (XMLreader.NodeType == XmlNodeType.Element && XMLreader.Name == Fields[i])
                         {
-                            array[i] = XMLreader.ReadElementContentAsString();
+                            array[i] = XMLreader.ReadString();
                         }
                     }
                 }

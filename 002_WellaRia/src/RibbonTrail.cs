@@ -277,7 +277,8 @@ namespace WellaRia
                 Position = position;
                 Radius = radius;
                 RadiusDirection = new Vector3(-velocity.X, velocity.Y, velocity.Z);
-                RadiusDirection.Normalize();
+                if (RadiusDirection.LengthSquared() > 0)
+                    RadiusDirection.Normalize();
             }
         }
 

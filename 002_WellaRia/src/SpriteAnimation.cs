@@ -179,11 +179,11 @@ namespace WellaRia {
             int currentRow = 0;
             // This local hides the field and counts cells within the current row; the field is
             // written only at the end.
-            int currentFrame = 0;
+            int currentFrame = 1;
 
             // Frame 0 or a negative frame maps to the top-left cell.
             if (frame > 0) {
-                for (int x = 0; x <= frame; x++) {
+                for (int x = 1; x <= frame; x++) {
                     if (currentFrame >= columns) {
                         currentRow++;
                         currentColumn = 0;
@@ -206,10 +206,12 @@ namespace WellaRia {
 
         /* Return the color data of the frame */
         public Color[] GetSpriteData() {
-            // Reads one cell of width times height colours (64x64 gives 4096). spriteImageData
-            // must already be allocated and large enough.
+            // Reads one cell of width times height colours (64x64 gives 4096) into a buffer made
+            // on first use.
+            if (spriteImageData == null)
+                spriteImageData = new Color[(int)dimentions.X * (int)dimentions.Y];
             sprite.GetData<Color>(0, new Rectangle(sourceRectangle.X, sourceRectangle.Y, (int)dimentions.X, (int)dimentions.Y),
-                spriteImageData, sourceRectangle.X * sourceRectangle.Y, (int)dimentions.X * (int)dimentions.Y);
+                spriteImageData, 0, (int)dimentions.X * (int)dimentions.Y);
 
             return spriteImageData;
         }
