@@ -126,7 +126,7 @@ namespace WellaRia
         private void SortFrame()
         {
             int frameNumber = 0;
-            float previousTime = 0;
+            double previousTime = 0;
 
             List<Frame> singleClipFrames = new List<Frame>();
             singleClipFrames.Add(new Frame());
@@ -160,7 +160,7 @@ namespace WellaRia
                         singleClipFrames[frameNumber].KeyFrameNumber.Add(i);
                     }
 
-                    previousTime = (float)keyframe.Time.TotalMilliseconds;
+                    previousTime = keyframe.Time.TotalMilliseconds;
                 }
 
                 //add to dictionary of frames
@@ -219,9 +219,8 @@ namespace WellaRia
         public void Update(TimeSpan time, bool relativeToCurrentTime, Matrix rootTransform, TimeSpan slowDown, GameTime gameTime, bool playSecondAnimation
            , bool affectDefinedBones, List<string> bonesOfFirstAnimation, List<string> bonesOfSecondAnimation, bool backwards, int speed)
         {
-            // speed is the number of update passes per call; zero or below does nothing. The loop
-            // below recurses with speed-1 for each i, so the pass count grows quickly: speed 3
-            // runs 1 + 2×(1 + 1) = 5 passes.
+            // speed is the number of update passes per call; zero or below does nothing. Each
+            // extra pass below runs once.
             if (speed > 0)
             {
                 //only update once the slow down time has passed
@@ -293,11 +292,9 @@ namespace WellaRia
                     }
                 }
 
-                // Each extra pass calls the overload without pointsInAnimation, so with speed
-                // above 1 the extra passes never receive the points.
                 for (int i = 1; i < speed; i++)
                 {
-                    Update(time, relativeToCurrentTime, rootTransform, slowDown, gameTime, playSecondAnimation, affectDefinedBones, bonesOfFirstAnimation, bonesOfSecondAnimation, backwards, speed - 1);
+                    Update(time, relativeToCurrentTime, rootTransform, slowDown, gameTime, playSecondAnimation, affectDefinedBones, bonesOfFirstAnimation, bonesOfSecondAnimation, backwards, 1);
 
                 }
             }
@@ -373,7 +370,7 @@ namespace WellaRia
 
                 for (int i = 1; i < speed; i++)
                 {
-                    Update(time, relativeToCurrentTime, rootTransform, slowDown, gameTime, playSecondAnimation, affectDefinedBones, bonesOfFirstAnimation, bonesOfSecondAnimation, backwards, speed - 1);
+                    Update(time, relativeToCurrentTime, rootTransform, slowDown, gameTime, playSecondAnimation, affectDefinedBones, bonesOfFirstAnimation, bonesOfSecondAnimation, backwards, 1, pointsInAnimation);
 
                 }
             }

@@ -53,6 +53,18 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreateRotationX(float radians) { return new Matrix(Matrix4x4.CreateRotationX(radians)); }
         public static Matrix CreateRotationY(float radians) { return new Matrix(Matrix4x4.CreateRotationY(radians)); }
         public static Matrix CreateRotationZ(float radians) { return new Matrix(Matrix4x4.CreateRotationZ(radians)); }
+        public static Matrix CreateFromQuaternion(Quaternion rotation) { return new Matrix(Matrix4x4.CreateFromQuaternion(rotation.Numerics)); }
+
+        public bool Decompose(out Vector3 scale, out Quaternion rotation, out Vector3 translation)
+        {
+            System.Numerics.Vector3 s, t;
+            System.Numerics.Quaternion r;
+            bool result = Matrix4x4.Decompose(Numerics, out s, out r, out t);
+            scale = new Vector3(s.X, s.Y, s.Z);
+            rotation = new Quaternion(r);
+            translation = new Vector3(t.X, t.Y, t.Z);
+            return result;
+        }
 
         public static Matrix Invert(Matrix m)
         {
