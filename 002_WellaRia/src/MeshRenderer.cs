@@ -84,6 +84,7 @@ namespace WellaRia
             {
 
                 effect.CurrentTechnique.Passes[p].Begin();
+                armourLevel = 0;
                 for (int i = 0; i < modelMgr.Model.Meshes.Count; i++)
                 {
                     // armourLevel counts meshes seen, so with maxArmour 1 only index 0 draws; for
@@ -127,8 +128,6 @@ namespace WellaRia
                             }
                         }
                     }
-                    // Reset to 0 is not done per pass, so after the first pass armourLevel already
-                    // equals the mesh count and later passes draw nothing.
                     armourLevel++;
 
                 }
@@ -153,10 +152,6 @@ namespace WellaRia
             // absolute transform.
             modelMgr.Model.CopyAbsoluteBoneTransformsTo(modelMgr.AbsoluteTransforms);
             effect.Begin();
-            // The outer loop repeats CurrentTechnique for each technique count; it does not switch
-            // techniques, so the same passes repeat that many times.
-            for (int j = 0; j < effect.Techniques.Count; j++)
-            {
                 for (int p = 0; p < effect.CurrentTechnique.Passes.Count; p++)
                 {
                     effect.CurrentTechnique.Passes[p].Begin();
@@ -170,6 +165,7 @@ namespace WellaRia
                                 // parameters it has.  There's no clean way around this, because we have no way
                                 // of knowing what parameters any custom effect has.
                                 effect.Parameters["world"].SetValue(modelMgr.AbsoluteTransforms[modelMgr.Model.Meshes[i].ParentBone.Index]);
+                                effect.CommitChanges();
 
                                 //This sets the vertex declaration data and indices of the model in the current iteration
                                 GraphicsDevice.VertexDeclaration = modelMgr.Model.Meshes[i].MeshParts[s].VertexDeclaration;
@@ -182,7 +178,6 @@ namespace WellaRia
                     }
                     effect.CurrentTechnique.Passes[p].End();
                 }
-            }
             effect.End();
         }
 

@@ -278,6 +278,7 @@ namespace WellaRia
                 {
                     set.Technique = Technique;
                 }
+                textureDictionary.Add(textureString, set);
                 // Walks every part in the list and gives each part whose mesh name contains
                 // textureString the same EffectSettings object, so a later change to that object
                 // shows on all of those parts. No matching part is not an error.
@@ -331,6 +332,10 @@ namespace WellaRia
             {
                 modelParts[i].ModelAlpha = alpha;
             }
+            for (int i = 0; i < alphaModelParts.Count; i++)
+            {
+                alphaModelParts[i].ModelAlpha = alpha;
+            }
         }
         public void LoadTexture(String[] filenames, string Technique, ContentManager content)
         {
@@ -371,6 +376,7 @@ namespace WellaRia
                 {
                     set.Technique = Technique;
                 }
+                textureDictionary.Add(filenames[0], set);
                 for (int i = modelParts.Count - 1; i >= 0; i--)
                 {
                     ModelPart meshPart2 = GetMesh(filenames[0], i, false);
@@ -428,6 +434,7 @@ namespace WellaRia
                     {
                         if (textureDictionary.ContainsKey(m.Key) == false)
                         {
+                            textureDictionary.Add(m.Key, m.Value);
                             for (int i = modelParts.Count - 1; i >= 0; i--)
                             {
                                 ModelPart meshPart2 = GetMesh(m.Key, i, false);
@@ -664,7 +671,7 @@ namespace WellaRia
                 return false;
             if (modelPart2.EffectSettings == null)
                 return false;
-            if (modelPart1.EffectSettings.alpha == true && modelPart1.EffectSettings.alpha == false)
+            if (modelPart1.EffectSettings.alpha == true && modelPart2.EffectSettings.alpha == false)
             {
                 if (modelPart1.ModelAlpha > modelPart2.ModelAlpha)
                 {

@@ -4,8 +4,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace WellaRia
 {
     /// <summary>
-    /// One mesh of a model with the state the engine keeps for it: its alpha, shading settings and
-    /// the box the camera tests for occlusion.
+    /// One mesh of a model with the state the engine keeps for it: its alpha, shading settings, own
+    /// world matrix and the box the camera tests for occlusion.
     /// </summary>
     public class ModelPart
     {
@@ -13,6 +13,8 @@ namespace WellaRia
         float modelAlpha = 255;
         BoundingBox meshBoundingBox;
         EffectSettings effectSettings = new EffectSettings();
+        Effect effect;
+        Matrix worldMatrix = Matrix.Identity;
 
         public ModelPart(ModelMesh mesh)
         {
@@ -41,6 +43,21 @@ namespace WellaRia
             set { effectSettings = value; }
         }
 
+        public Effect Effect
+        {
+            get { return effect; }
+            set { effect = value; }
+        }
+
+        /// <summary>
+        /// Moves this part on its own, before its bone transform places it in the model.
+        /// </summary>
+        public Matrix WorldMatrix
+        {
+            get { return worldMatrix; }
+            set { worldMatrix = value; }
+        }
+
         public BoundingBox GetMeshBoundingBox()
         {
             return meshBoundingBox;
@@ -49,6 +66,48 @@ namespace WellaRia
         public void SetMeshBoundingBox(BoundingBox box)
         {
             meshBoundingBox = box;
+        }
+    
+        /// <summary>
+        /// Sets the effect's world, texture and alpha parameters from this part, commits them and
+        /// draws the mesh's parts. The caller begins the effect and its pass.
+        /// </summary>
+        public void DrawModelParts(Matrix transform, Effect effect)
+        {
+            effect.Parameters[ModelManagementStrings.world].SetValue(worldMatrix * transform);
+            effect.Parameters[ModelManagementStrings.diffuseTexture].SetValue(effectSettings.Texture);
+            effect.Parameters[ModelManagementStrings.diffuseMapEnabled].SetValue(effectSettings.diffuse);
+            effect.Parameters[ModelManagementStrings.specularTexture].SetValue(effectSettings.specularTexture);
+            effect.Parameters[ModelManagementStrings.alphaTexture].SetValue(effectSettings.alphaTexture);
+            effect.Parameters[ModelManagementStrings.alphaMapEnabled].SetValue(effectSettings.alpha);
+            effect.Parameters[ModelManagementStrings.NormalMap].SetValue(effectSettings.normalTexture);
+            effect.Parameters[ModelManagementStrings.normalMapEnabled].SetValue(effectSettings.normal);
+            // The shader takes alpha from 0 to 1.
+            effect.Parameters[ModelManagementStrings.Alpha].SetValue(modelAlpha / 255f);
+            effect.CommitChanges();
+
+            GraphicsDevice device = EngineResources.graphicsDevice;
+            foreach (ModelMeshPart part in mesh.MeshParts)
+            {
+                if (part.PrimitiveCount > 0)
+                {
+                    device.VertexDeclaration = part.VertexDeclaration;
+                    device.Vertices[0].SetSource(mesh.VertexBuffer, part.StreamOffset, part.VertexStride);
+                    device.Indices = mesh.IndexBuffer;
+                    device.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.BaseVertex, 0, part.NumVertices, part.StartIndex, part.PrimitiveCount);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws only when the sphere is in the camera's view.
+        /// </summary>
+        public void DrawModelParts(Matrix transform, Effect effect, BoundingSphere bs)
+        {
+            if (EngineResources.camera.cameraFrustum.Intersects(bs))
+            {
+                DrawModelParts(transform, effect);
+            }
         }
     }
 }

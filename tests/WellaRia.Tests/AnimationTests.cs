@@ -41,7 +41,7 @@ namespace WellaRia.Tests
 
         static Matrix T(float x, float y, float z) { return Matrix.CreateTranslation(new Vector3(x, y, z)); }
 
-        static void Skinning(XnbWriter w)
+        internal static void Skinning(XnbWriter w)
         {
             w.Object<DictionaryReader<string, AnimationClip>>(d =>
             {

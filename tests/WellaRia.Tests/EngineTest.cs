@@ -55,14 +55,21 @@ namespace WellaRia.Tests
         /// <summary>An effect with one pass per technique.</summary>
         protected void Effect(string asset, string[] techniques, params string[] parameters)
         {
+            Effect(asset, techniques, parameters, 1);
+        }
+
+        /// <summary>An effect whose techniques each have the given number of passes.</summary>
+        protected void Effect(string asset, string[] techniques, string[] parameters, int passes)
+        {
             new XnbWriter().Object<EffectReader>(w =>
             {
                 w.W.Write(techniques.Length);
                 foreach (string technique in techniques)
                 {
                     w.W.Write(technique);
-                    w.W.Write(1);
-                    w.W.Write("P0");
+                    w.W.Write(passes);
+                    for (int p = 0; p < passes; p++)
+                        w.W.Write("P" + p);
                 }
                 w.W.Write(parameters.Length);
                 foreach (string parameter in parameters)
