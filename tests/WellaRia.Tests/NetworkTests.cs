@@ -25,7 +25,7 @@ namespace WellaRia.Tests
 
     public class NetworkTests : IDisposable
     {
-        static readonly GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+        static readonly GameTime time = new GameTime(TimeSpan.FromMilliseconds(16));
         readonly List<GameNetwork> networks = new List<GameNetwork>();
 
         public NetworkTests()

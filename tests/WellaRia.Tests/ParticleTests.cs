@@ -12,7 +12,7 @@ namespace WellaRia.Tests
 
         static GameTime Frame(double seconds)
         {
-            return new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds));
+            return new GameTime(TimeSpan.FromSeconds(seconds));
         }
 
         [Fact]

@@ -39,7 +39,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.Content
 {
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         readonly Dictionary<string, object> loadedAssets = new Dictionary<string, object>();
 
@@ -79,10 +79,6 @@ namespace Microsoft.Xna.Framework.Content
                 return result;
             }
         }
-
-        public virtual void Unload() { loadedAssets.Clear(); }
-
-        public void Dispose() { Unload(); }
     }
 
     public class ContentLoadException : Exception

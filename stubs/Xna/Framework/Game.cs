@@ -9,13 +9,11 @@ namespace Microsoft.Xna.Framework
 
     public class GameTime
     {
-        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
+        public GameTime(TimeSpan elapsedGameTime)
         {
-            TotalGameTime = totalGameTime;
             ElapsedGameTime = elapsedGameTime;
         }
 
-        public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
     }
 
@@ -37,29 +35,23 @@ namespace Microsoft.Xna.Framework
 
     public class Game
     {
-        TimeSpan totalGameTime;
-
         public GameComponentCollection Components { get; } = new GameComponentCollection();
         public GameServiceContainer Services { get; } = new GameServiceContainer();
 
         /// <summary>The length of one Tick: a sixtieth of a second, as XNA's fixed step.</summary>
         public TimeSpan TargetElapsedTime { get; set; } = TimeSpan.FromTicks(166667);
 
-        /// <summary>Advances the game time by one TargetElapsedTime and runs Update with it.</summary>
+        /// <summary>Runs Update with a frame of one TargetElapsedTime.</summary>
         public void Tick()
         {
-            totalGameTime += TargetElapsedTime;
-            Update(new GameTime(totalGameTime, TargetElapsedTime));
+            Update(new GameTime(TargetElapsedTime));
         }
 
-        /// <summary>Updates every enabled component, in the order they were added.</summary>
+        /// <summary>Updates every component, in the order they were added.</summary>
         protected virtual void Update(GameTime gameTime)
         {
             foreach (GameComponent component in new System.Collections.Generic.List<GameComponent>(Components))
-            {
-                if (component.Enabled)
-                    component.Update(gameTime);
-            }
+                component.Update(gameTime);
         }
     }
 
@@ -68,7 +60,6 @@ namespace Microsoft.Xna.Framework
         public GameComponent(Game game) { Game = game; }
 
         public Game Game { get; private set; }
-        public bool Enabled { get; set; } = true;
 
         public virtual void Update(GameTime gameTime) { }
     }

@@ -45,7 +45,6 @@ namespace Microsoft.Xna.Framework
         public void Normalize() { this = Normalize(this); }
         public static Vector3 Normalize(Vector3 v) { return v / v.Length(); }
 
-        public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).Length(); }
         public static Vector3 Cross(Vector3 a, Vector3 b)
         {

@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace Microsoft.Xna.Framework.Graphics
@@ -31,13 +32,9 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Texture2D value) { Set(value); }
 
         public bool GetValueBoolean() { return (bool)Value; }
-        public int GetValueInt32() { return (int)Value; }
         public float GetValueSingle() { return (float)Value; }
-        public Vector2 GetValueVector2() { return (Vector2)Value; }
-        public Vector4 GetValueVector4() { return (Vector4)Value; }
         public Matrix GetValueMatrix() { return (Matrix)Value; }
         public Matrix[] GetValueMatrixArray(int count) { return ((Matrix[])Value).Take(count).ToArray(); }
-        public Texture2D GetValueTexture2D() { return (Texture2D)Value; }
     }
 
     public class EffectParameterCollection : IEnumerable<EffectParameter>
@@ -80,29 +77,16 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class EffectPassCollection : IEnumerable<EffectPass>
-    {
-        readonly List<EffectPass> passes;
-
-        internal EffectPassCollection(List<EffectPass> passes) { this.passes = passes; }
-
-        public int Count { get { return passes.Count; } }
-        public EffectPass this[int index] { get { return passes[index]; } }
-
-        public IEnumerator<EffectPass> GetEnumerator() { return passes.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
     public class EffectTechnique
     {
         internal EffectTechnique(string name, List<EffectPass> passes)
         {
             Name = name;
-            Passes = new EffectPassCollection(passes);
+            Passes = new ReadOnlyCollection<EffectPass>(passes);
         }
 
         public string Name { get; private set; }
-        public EffectPassCollection Passes { get; private set; }
+        public ReadOnlyCollection<EffectPass> Passes { get; private set; }
     }
 
     public class EffectTechniqueCollection : IEnumerable<EffectTechnique>
@@ -121,7 +105,7 @@ namespace Microsoft.Xna.Framework.Graphics
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class Effect : IDisposable
+    public class Effect
     {
         internal Dictionary<string, object> applied = new Dictionary<string, object>();
 
@@ -139,8 +123,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public EffectTechniqueCollection Techniques { get; private set; }
         public EffectTechnique CurrentTechnique { get; set; }
         public EffectParameterCollection Parameters { get; private set; }
-        public bool IsDisposed { get; private set; }
-
         public void Begin() { }
         public void End() { }
 
@@ -151,8 +133,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             applied = Parameters.ToDictionary(p => p.Name, p => p.Value);
         }
-
-        public void Dispose() { IsDisposed = true; }
     }
 
     /// <summary>One technique with one pass; its properties are kept in parameters of the same names.</summary>

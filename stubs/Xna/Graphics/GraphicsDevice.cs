@@ -66,7 +66,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public IDictionary<string, object> Parameters;
     }
 
-    public class GraphicsDevice : IGraphicsDeviceService, IDisposable
+    public class GraphicsDevice : IGraphicsDeviceService
     {
         internal EffectPass appliedPass;
 
@@ -83,7 +83,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public VertexDeclaration VertexDeclaration { get; set; }
         public VertexStreamCollection Vertices { get; } = new VertexStreamCollection();
         public IndexBuffer Indices { get; set; }
-        public bool IsDisposed { get; private set; }
+        public bool IsDisposed { get { return false; } }
 
         /// <summary>Every draw call made so far (stand-in only).</summary>
         public List<DrawCall> DrawCalls { get; } = new List<DrawCall>();
@@ -128,7 +128,5 @@ namespace Microsoft.Xna.Framework.Graphics
             }
             DrawCalls.Add(call);
         }
-
-        public void Dispose() { IsDisposed = true; }
     }
 }

@@ -22,11 +22,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Matrix Transform { get; set; }
     }
 
-    public class ModelBoneCollection : ReadOnlyCollection<ModelBone>
-    {
-        internal ModelBoneCollection(IList<ModelBone> bones) : base(bones) { }
-    }
-
     public class ModelMeshPart
     {
         public int StreamOffset { get; internal set; }
@@ -39,17 +34,12 @@ namespace Microsoft.Xna.Framework.Graphics
         public Effect Effect { get; set; }
     }
 
-    public class ModelMeshPartCollection : ReadOnlyCollection<ModelMeshPart>
-    {
-        internal ModelMeshPartCollection(IList<ModelMeshPart> parts) : base(parts) { }
-    }
-
     /// <summary>The effects of a mesh's parts, each once.</summary>
     public class ModelEffectCollection : IEnumerable<Effect>
     {
-        readonly ModelMeshPartCollection parts;
+        readonly ReadOnlyCollection<ModelMeshPart> parts;
 
-        internal ModelEffectCollection(ModelMeshPartCollection parts) { this.parts = parts; }
+        internal ModelEffectCollection(ReadOnlyCollection<ModelMeshPart> parts) { this.parts = parts; }
 
         public IEnumerator<Effect> GetEnumerator()
         {
@@ -70,7 +60,7 @@ namespace Microsoft.Xna.Framework.Graphics
             Name = name;
             ParentBone = parentBone;
             BoundingSphere = boundingSphere;
-            MeshParts = new ModelMeshPartCollection(parts);
+            MeshParts = new ReadOnlyCollection<ModelMeshPart>(parts);
             Effects = new ModelEffectCollection(MeshParts);
             VertexBuffer = vertexBuffer;
             IndexBuffer = indexBuffer;
@@ -79,7 +69,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public string Name { get; private set; }
         public ModelBone ParentBone { get; private set; }
         public BoundingSphere BoundingSphere { get; private set; }
-        public ModelMeshPartCollection MeshParts { get; private set; }
+        public ReadOnlyCollection<ModelMeshPart> MeshParts { get; private set; }
         public ModelEffectCollection Effects { get; private set; }
         public VertexBuffer VertexBuffer { get; private set; }
         public IndexBuffer IndexBuffer { get; private set; }
@@ -105,22 +95,17 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class ModelMeshCollection : ReadOnlyCollection<ModelMesh>
-    {
-        internal ModelMeshCollection(IList<ModelMesh> meshes) : base(meshes) { }
-    }
-
     public class Model
     {
         internal Model(IList<ModelBone> bones, IList<ModelMesh> meshes, ModelBone root)
         {
-            Bones = new ModelBoneCollection(bones);
-            Meshes = new ModelMeshCollection(meshes);
+            Bones = new ReadOnlyCollection<ModelBone>(bones);
+            Meshes = new ReadOnlyCollection<ModelMesh>(meshes);
             Root = root;
         }
 
-        public ModelBoneCollection Bones { get; private set; }
-        public ModelMeshCollection Meshes { get; private set; }
+        public ReadOnlyCollection<ModelBone> Bones { get; private set; }
+        public ReadOnlyCollection<ModelMesh> Meshes { get; private set; }
         public ModelBone Root { get; private set; }
         public object Tag { get; set; }
 

@@ -28,7 +28,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public float LayerDepth;
     }
 
-    public class SpriteBatch : IDisposable
+    public class SpriteBatch
     {
         bool begun;
 
@@ -100,27 +100,24 @@ namespace Microsoft.Xna.Framework.Graphics
                 throw new ArgumentNullException(draw.Font == null ? "texture" : "text");
             Draws.Add(draw);
         }
-
-        public void Dispose() { }
     }
 
-    /// <summary>A fixed-width font: every character is GlyphWidth wide and every line LineSpacing high.</summary>
+    /// <summary>A fixed-width font: every character is glyphWidth wide and every line lineSpacing high.</summary>
     public class SpriteFont
     {
+        readonly int glyphWidth, lineSpacing;
+
         internal SpriteFont(int glyphWidth, int lineSpacing)
         {
-            GlyphWidth = glyphWidth;
-            LineSpacing = lineSpacing;
+            this.glyphWidth = glyphWidth;
+            this.lineSpacing = lineSpacing;
         }
-
-        public int GlyphWidth { get; private set; }
-        public int LineSpacing { get; private set; }
 
         /// <summary>The widest line's width by the number of lines' height.</summary>
         public Vector2 MeasureString(string text)
         {
             string[] lines = text.Split('\n');
-            return new Vector2(lines.Max(l => l.Length) * GlyphWidth, lines.Length * LineSpacing);
+            return new Vector2(lines.Max(l => l.Length) * glyphWidth, lines.Length * lineSpacing);
         }
     }
 }

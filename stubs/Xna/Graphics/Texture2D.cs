@@ -20,11 +20,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Height { get; private set; }
         public bool IsDisposed { get; private set; }
 
-        public void GetData<T>(T[] data) where T : struct
-        {
-            GetData(0, null, data, 0, pixels.Length);
-        }
-
         /// <summary>Copies the colours of rect (the whole texture when null), row by row, into data from
         /// startIndex on. Only Color data is kept.</summary>
         public void GetData<T>(int level, Rectangle? rect, T[] data, int startIndex, int elementCount) where T : struct

@@ -39,11 +39,10 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public GraphicsDevice GraphicsDevice { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public VertexElement[] GetVertexElements() { return (VertexElement[])elements.Clone(); }
 
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     public struct VertexPositionColor

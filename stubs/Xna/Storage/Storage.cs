@@ -23,8 +23,7 @@ namespace Microsoft.Xna.Framework.Storage
         internal StorageContainer(string path) { Path = path; }
 
         public string Path { get; private set; }
-        public bool IsDisposed { get; private set; }
 
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }
