@@ -31,11 +31,7 @@ namespace Microsoft.Xna.Framework
 
         public static Matrix Identity { get { return new Matrix(Matrix4x4.Identity); } }
 
-        public Vector3 Translation
-        {
-            get { return new Vector3(M41, M42, M43); }
-            set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
-        }
+        public Vector3 Translation { get { return new Vector3(M41, M42, M43); } }
 
         public static Matrix CreateLookAt(Vector3 position, Vector3 target, Vector3 up)
         {
