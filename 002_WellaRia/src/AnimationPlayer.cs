@@ -152,8 +152,8 @@ namespace WellaRia
         }
 
         /// <summary>
-        /// Moves the time unless stopped, counting a pass each time it leaves the range and then
-        /// wrapping, or holding at the frame it reached once the passes asked for are played; then poses
+        /// Moves the time unless stopped, counting a pass for each whole range it wraps back over, or
+        /// holding at the frame it reached once the passes asked for are played; then poses
         /// the bones named in bones (all when null) from the keyframes up to the time.
         /// </summary>
         void UpdateBoneTransforms(TimeSpan time, bool relativeToCurrentTime, List<string> bones, bool backwards)
@@ -177,14 +177,20 @@ namespace WellaRia
                 else
                     state.currentTime += time;
 
-                bool pastEnd = state.currentTime >= end;
-                if (pastEnd || state.currentTime < start)
+                bool pastEnd;
+                while (!state.stop && ((pastEnd = state.currentTime >= end) || state.currentTime < start))
                 {
                     state.timesPlayed++;
                     if (state.timesToPlay > 0 && state.timesPlayed >= state.timesToPlay)
                     {
                         state.stop = true;
                         state.currentTime = pastEnd ? keyframes[state.keyFrameTo].Time : start;
+                    }
+                    else if (end <= start)
+                    {
+                        // A range of no length holds at its start.
+                        state.currentTime = start;
+                        break;
                     }
                     else
                         state.currentTime += pastEnd ? start - end : end - start;

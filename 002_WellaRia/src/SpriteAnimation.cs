@@ -104,6 +104,18 @@ namespace WellaRia {
                 // The comparison is strict, so at 33 ms the frame advances only once more than 33
                 // ms has built up.
                 if (frameTimer > frameTime) {
+                    if (!backward) {
+                        // Resetting to zero drops any time beyond frameTime rather than carrying
+                        // it into the next frame. The frame steps here, before a wrap
+                        // sets the frame shown.
+                        frameTimer = 0;
+                        currentFrame++;
+                    }
+                    else {
+                        frameTimer = 0;
+                        currentFrame--;
+                    }
+
                     if (backward == false) {
                         sourceRectangle.X += (int)dimentions.X;
 
@@ -115,7 +127,7 @@ namespace WellaRia {
                             sourceRectangle.Y += (int)dimentions.Y;
 
                             if ((sourceRectangle.Y + sourceRectangle.Height) > sprite.Height) {
-                                currentFrame = 0;
+                                currentFrame = (int)startFrame.X;
                                 timesPlayed++;
 
                                 // Only a loop-only run rewinds to the start row. Play is cleared
@@ -137,8 +149,6 @@ namespace WellaRia {
                             sourceRectangle.Y -= (int)dimentions.Y;
 
                             if ((sourceRectangle.Y - sourceRectangle.Height) < -dimentions.Y) {
-                                // This is set before the shared decrement below, so after a wrap
-                                // the frame reads endFrame - 1. Going forward it reads 1.
                                 currentFrame = endFrame;
                                 timesPlayed++;
 
@@ -148,17 +158,6 @@ namespace WellaRia {
                                 play = false;
                             }
                         }
-                    }
-
-                    if (!backward) {
-                        // Resetting to zero drops any time beyond frameTime rather than carrying
-                        // it into the next frame.
-                        frameTimer = 0;
-                        currentFrame++;
-                    }
-                    else {
-                        frameTimer = 0;
-                        currentFrame--;
                     }
 
                     // Stops both play and loop once the pass count reaches a positive limit.
@@ -235,6 +234,7 @@ namespace WellaRia {
             loop = true;
             sourceRectangle.X = 0;
             sourceRectangle.Y = 0;
+            currentFrame = 0;
             frameTimer = 0;
             backward = false;
             timesPlayed = 0;

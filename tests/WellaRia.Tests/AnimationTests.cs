@@ -153,6 +153,18 @@ namespace WellaRia.Tests
 
             control.ForceClip(0, "Walk", 0);
             Assert.Equal((TimeSpan.Zero, 11), (main.CurrentTime, main.KeyFrameTo));
+            // A step longer than the clip wraps by whole clips, each a pass: 1000 ms is 200 ms into the third.
+            control.Update(Frame(1000), Matrix.Identity, 1);
+            Assert.Equal(Ms(200), main.CurrentTime);
+            AssertNear(new Vector3(2, 0, 0), Joint(main, 0));
+            control.ForceClip(0, "Walk", 2);
+            control.Update(Frame(1000), Matrix.Identity, 1);
+            Assert.True(main.Stop);
+            // A range that ends where it starts or before holds at its start.
+            control.ForceClip(0, "Walk", 0, 9, 3);
+            control.Update(Frame(10), Matrix.Identity, 1);
+            Assert.Equal(Ms(300), main.CurrentTime);
+
             Assert.True(control.SetClip(2, "Wave", 0));
             Assert.False(control.SetClip(2, "Wave", 0));
             Assert.Throws<KeyNotFoundException>(() => control.SetClip(0, "Run", 0));

@@ -171,27 +171,30 @@ namespace WellaRia.Tests
         public void FramesStepAndWrapForwardFromTheStartColumnAndBackwardFromTheEnd()
         {
             SpriteAnimation animation = Animation();
-            List<int> cells = new List<int>();
+            List<(int, int)> cells = new List<(int, int)>();
             animation.PlayLoop(new Vector2(2, 0), 20);
             for (int i = 0; i < 5; i++, Step(51))
-                cells.Add(Cell(animation));
-            Assert.Equal(new[] { 2, 3, 6, 7, 2 }, cells);
+                cells.Add((Cell(animation), animation.CurrentFrame));
+            // After a wrap the frame read is the one shown: the start column going forward.
+            Assert.Equal(new[] { (2, 2), (3, 3), (6, 4), (7, 5), (2, 2) }, cells);
 
             cells.Clear();
             animation.PlayLoopBackwards(7, 20);
             for (int i = 0; i < 10; i++, Step(51))
-                cells.Add(Cell(animation));
+                cells.Add((Cell(animation), animation.CurrentFrame));
             Assert.True(animation.Backward);
-            Assert.Equal(new[] { 7, 6, 5, 4, 3, 2, 1, 0, 7, 6 }, cells);
+            Assert.Equal(new[] { 7, 6, 5, 4, 3, 2, 1, 0, 7, 6 }.Select(c => (c, c)), cells);
 
             animation.Reset();
+            animation.SetFrame(6);
             animation.TimesToPlay = 1;
             animation.PlayLoop();
+            Assert.Equal((0, 0), (animation.CurrentFrame, Cell(animation)));
             for (int i = 0; i < 8; i++)
                 Step(51);
             Assert.False(animation.Loop);
             Step(51);
-            Assert.Equal(0, Cell(animation));
+            Assert.Equal((0, 0), (animation.CurrentFrame, Cell(animation)));
         }
     }
 }

@@ -32,9 +32,7 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         bool begun;
 
-        public SpriteBatch(GraphicsDevice graphicsDevice) { GraphicsDevice = graphicsDevice; }
-
-        public GraphicsDevice GraphicsDevice { get; private set; }
+        public SpriteBatch(GraphicsDevice graphicsDevice) { }
 
         /// <summary>Everything drawn so far (stand-in only).</summary>
         public List<SpriteDraw> Draws { get; } = new List<SpriteDraw>();

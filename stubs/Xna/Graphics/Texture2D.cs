@@ -9,13 +9,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Texture2D(GraphicsDevice graphicsDevice, int width, int height)
         {
-            GraphicsDevice = graphicsDevice;
             Width = width;
             Height = height;
             pixels = new Color[width * height];
         }
 
-        public GraphicsDevice GraphicsDevice { get; private set; }
         public int Width { get; private set; }
         public int Height { get; private set; }
         public bool IsDisposed { get; private set; }

@@ -10,19 +10,18 @@ namespace Microsoft.Xna.Framework.Storage
         internal StorageDevice() { }
 
         /// <summary>The folder that holds the containers (stand-in only).</summary>
-        public static string RootDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "XnaStorage");
+        public static string RootDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "XnaStorage");
 
         public StorageContainer OpenContainer(string titleName)
         {
-            return new StorageContainer(Directory.CreateDirectory(System.IO.Path.Combine(RootDirectory, titleName)).FullName);
+            Directory.CreateDirectory(Path.Combine(RootDirectory, titleName));
+            return new StorageContainer();
         }
     }
 
     public class StorageContainer : IDisposable
     {
-        internal StorageContainer(string path) { Path = path; }
-
-        public string Path { get; private set; }
+        internal StorageContainer() { }
 
         public void Dispose() { }
     }
