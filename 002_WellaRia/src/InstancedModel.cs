@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace WellaRia
 {
@@ -12,14 +13,16 @@ namespace WellaRia
 
         /// <summary>
         /// Content layout: Int32 part count, then for each part its mesh name (string), vertex
-        /// count (Int32) and triangle count (Int32).
+        /// count (Int32), triangle count (Int32), vertex stride (Int32), and its vertex declaration,
+        /// vertex buffer and index buffer, each read with ReadObject.
         /// </summary>
         public InstancedModel(ContentReader input)
         {
             int count = input.ReadInt32();
             for (int i = 0; i < count; i++)
             {
-                modelParts.Add(new InstancedModelPart(input.ReadString(), input.ReadInt32(), input.ReadInt32()));
+                modelParts.Add(new InstancedModelPart(input.ReadString(), input.ReadInt32(), input.ReadInt32(), input.ReadInt32(),
+                    input.ReadObject<VertexDeclaration>(), input.ReadObject<VertexBuffer>(), input.ReadObject<IndexBuffer>()));
             }
         }
     }

@@ -15,21 +15,33 @@ namespace WellaRia
 
         int vertexCount;
         int triangleCount;
+        int vertexStride;
+        VertexDeclaration vertexDeclaration;
+        VertexBuffer vertexBuffer;
+        IndexBuffer indexBuffer;
 
-        public InstancedModelPart(string meshName, int vertexCount, int triangleCount)
+        public InstancedModelPart(string meshName, int vertexCount, int triangleCount, int vertexStride,
+            VertexDeclaration vertexDeclaration, VertexBuffer vertexBuffer, IndexBuffer indexBuffer)
         {
             this.meshName = meshName;
             this.vertexCount = vertexCount;
             this.triangleCount = triangleCount;
+            this.vertexStride = vertexStride;
+            this.vertexDeclaration = vertexDeclaration;
+            this.vertexBuffer = vertexBuffer;
+            this.indexBuffer = indexBuffer;
         }
 
         /// <summary>
         /// The technique named by the InstancingTechnique draws the instances in one call or one
-        /// call each.
+        /// call each, from this part's geometry.
         /// </summary>
         public void Draw(InstancingTechnique technique, Matrix[] instanceTransforms, Matrix view)
         {
             GraphicsDevice device = EngineResources.graphicsDevice;
+            device.VertexDeclaration = vertexDeclaration;
+            device.Vertices[0].SetSource(vertexBuffer, 0, vertexStride);
+            device.Indices = indexBuffer;
 
             Effect.CurrentTechnique = Effect.Techniques[technique.ToString()];
             Effect.Parameters[ModelManagementStrings.View].SetValue(view);

@@ -771,8 +771,8 @@ namespace WellaRia
                 // the model root itself.
                 worMatrix = WorldMatrix;
 
-                // The effect stays begun until End; no pass is begun here, so DrawModelParts has
-                // to handle passes in between.
+                // The effect stays begun until End; Draw(world, view) begins and ends each pass
+                // around its parts.
                 effect.Begin();
 
         }
@@ -791,20 +791,25 @@ namespace WellaRia
             // AbsoluteTransforms must already hold at least Model.Bones.Count entries, which the
             // LoadModel and LoadSkinnedModel overloads allocate.
             Model.CopyAbsoluteBoneTransformsTo(AbsoluteTransforms);
-            for (int i = 0; i < modelParts.Count; i++)
+            for (int j = 0; j < effect.CurrentTechnique.Passes.Count; j++)
             {
-                // Helper meshes are skipped by name. An exact match on the collision map or water,
-                // or a name containing the sphere, bounding-box or event marker, is never drawn.
-                if (modelParts[i].Mesh.Name.Equals(ModelManagementStrings.CollisionMap) == false
-                    && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.Sphere) == false
-                    && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.BoundingBox) == false
-                    && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.Event) == false
-                    && modelParts[i].Mesh.Name != ModelManagementStrings.Water)
+                effect.CurrentTechnique.Passes[j].Begin();
+                for (int i = 0; i < modelParts.Count; i++)
                 {
-                    // Only the opaque list is drawn here; parts moved to alphaModelParts are drawn
-                    // by DrawAlpha.
-                    modelParts[i].DrawModelParts(AbsoluteTransforms[modelParts[i].Mesh.ParentBone.Index], effect);
+                    // Helper meshes are skipped by name. An exact match on the collision map or water,
+                    // or a name containing the sphere, bounding-box or event marker, is never drawn.
+                    if (modelParts[i].Mesh.Name.Equals(ModelManagementStrings.CollisionMap) == false
+                        && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.Sphere) == false
+                        && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.BoundingBox) == false
+                        && modelParts[i].Mesh.Name.Contains(ModelManagementStrings.Event) == false
+                        && modelParts[i].Mesh.Name != ModelManagementStrings.Water)
+                    {
+                        // Only the opaque list is drawn here; parts moved to alphaModelParts are drawn
+                        // by DrawAlpha.
+                        modelParts[i].DrawModelParts(AbsoluteTransforms[modelParts[i].Mesh.ParentBone.Index], effect);
+                    }
                 }
+                effect.CurrentTechnique.Passes[j].End();
             }
 
         }

@@ -58,14 +58,31 @@ namespace WellaRia.Tests
                   }));
         }
 
+        /// <summary>Trunk's vertices are VertexPositionNormalTexture, 32 bytes each; Leaves' VertexPositionColor, 16.</summary>
         void Trees(string asset)
         {
             new XnbWriter().Object<InstancedModelReader>(w =>
             {
                 w.W.Write(2);
                 w.W.Write("Trunk"); w.W.Write(24); w.W.Write(12);
+                Geometry(w, 32, VertexPositionNormalTexture.VertexElements);
                 w.W.Write("Leaves"); w.W.Write(30); w.W.Write(10);
+                Geometry(w, 16, VertexPositionColor.VertexElements);
             }).Save(Root, asset);
+        }
+
+        static void Geometry(XnbWriter w, int stride, VertexElement[] elements)
+        {
+            w.W.Write(stride);
+            w.Object<VertexDeclarationReader>(d =>
+            {
+                d.W.Write(elements.Length);
+                foreach (VertexElement e in elements)
+                {
+                    d.W.Write(e.Stream); d.W.Write(e.Offset); d.W.Write((int)e.VertexElementFormat);
+                    d.W.Write((int)e.VertexElementMethod); d.W.Write((int)e.VertexElementUsage); d.W.Write(e.UsageIndex);
+                }
+            }).Object<VertexBufferReader>(b => { }).Object<IndexBufferReader>(b => { });
         }
 
         [Fact]
@@ -115,9 +132,11 @@ namespace WellaRia.Tests
                 models.Draw(T(0, 0, 10), View);
                 models.End();
             });
-            Assert.Equal(3, draws.Count);
+            // Each draw runs in the effect's pass with its part's world (the door on its hinge) and alpha.
+            Assert.All(draws, d => Assert.Same(effect, d.Effect));
+            Assert.Equal(new[] { T(0, 0, 10), T(5, 0, 10), T(0, 0, 10) }, draws.Select(d => (Matrix)d.Parameters["world"]));
+            Assert.All(draws, d => Assert.Equal(1f, (float)d.Parameters["Alpha"]));
             Assert.Equal(View, effect.Parameters["View"].GetValueMatrix());
-            Assert.Equal(T(0, 0, 10), effect.Parameters["world"].GetValueMatrix());
 
             Assert.Equal(2, Draws(() => models.Draw("Door", Matrix.Identity)).Count);
             Effect other = EngineResources.content.Load<Effect>("Effects\\TwoPass");
@@ -229,6 +248,9 @@ namespace WellaRia.Tests
             List<DrawCall> draws = Draws(() => models.DrawInstances(transforms, View, InstancingTechnique.NoInstancing));
             Assert.Equal(6, draws.Count);
             Assert.Equal(transforms.Concat(transforms), draws.Select(d => (Matrix)d.Parameters["world"]));
+            // Each part draws from its own geometry.
+            Assert.Equal(new[] { 3, 3, 3, 2, 2, 2 }, draws.Select(d => d.VertexDeclaration.GetVertexElements().Length));
+            Assert.Equal(16, Device.Vertices[0].VertexStride);
             Assert.Same(Tex("Wall"), draws[0].Parameters["diffuseTexture"]);
             Assert.Equal(EngineResources.camera.ProjectionMatrix, (Matrix)draws[0].Parameters["Projection"]);
 
@@ -312,7 +334,7 @@ namespace WellaRia.Tests
 
             List<DrawCall> draws = Draws(() => emitter.Draw("Lit"));
             Assert.Equal(6, draws.Count);
-            Assert.Equal(T(10, 3, 0), effect.Parameters["world"].GetValueMatrix());
+            Assert.Equal(new[] { T(0, 3, 0), T(10, 3, 0) }, new[] { draws[2], draws[5] }.Select(d => (Matrix)d.Parameters["world"]));
 
             for (int i = 0; i < 58; i++)
                 emitter.Update();

@@ -25,6 +25,9 @@
 //   EffectReader        Int32 technique count; for each: string name, Int32 pass count and the pass
 //                       names; then Int32 parameter count and the parameter names
 //   SpriteFontReader    Int32 glyph width, Int32 line spacing
+//   VertexDeclarationReader  Int32 element count; for each element: Int16 stream, Int16 offset, Int32
+//                       format, Int32 method, Int32 usage (each its enum's value), byte usage index
+//   VertexBufferReader, IndexBufferReader  no data: the buffers hold none, since the device draws nothing
 //   ModelReader         Int32 bone count; for each bone: string name, Matrix (16 Singles), Int32
 //                       parent index (-1 for none; a parent comes before its children);
 //                       Int32 mesh count; for each mesh: string name, Int32 parent bone index,

@@ -103,6 +103,28 @@ namespace Microsoft.Xna.Framework.Content
         }
     }
 
+    public class VertexDeclarationReader : ContentTypeReader<VertexDeclaration>
+    {
+        protected override VertexDeclaration Read(ContentReader input, VertexDeclaration existingInstance)
+        {
+            VertexElement[] elements = new VertexElement[input.ReadInt32()];
+            for (int i = 0; i < elements.Length; i++)
+                elements[i] = new VertexElement(input.ReadInt16(), input.ReadInt16(), (VertexElementFormat)input.ReadInt32(),
+                                                (VertexElementMethod)input.ReadInt32(), (VertexElementUsage)input.ReadInt32(), input.ReadByte());
+            return new VertexDeclaration(input.ContentManager.GraphicsDevice, elements);
+        }
+    }
+
+    public class VertexBufferReader : ContentTypeReader<VertexBuffer>
+    {
+        protected override VertexBuffer Read(ContentReader input, VertexBuffer existingInstance) { return new VertexBuffer(input.ContentManager.GraphicsDevice); }
+    }
+
+    public class IndexBufferReader : ContentTypeReader<IndexBuffer>
+    {
+        protected override IndexBuffer Read(ContentReader input, IndexBuffer existingInstance) { return new IndexBuffer(); }
+    }
+
     public class ModelReader : ContentTypeReader<Model>
     {
         protected override Model Read(ContentReader input, Model existingInstance)
