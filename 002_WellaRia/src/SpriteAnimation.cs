@@ -104,19 +104,13 @@ namespace WellaRia {
                 // The comparison is strict, so at 33 ms the frame advances only once more than 33
                 // ms has built up.
                 if (frameTimer > frameTime) {
-                    if (!backward) {
-                        // Resetting to zero drops any time beyond frameTime rather than carrying
-                        // it into the next frame. The frame steps here, before a wrap
-                        // sets the frame shown.
-                        frameTimer = 0;
-                        currentFrame++;
-                    }
-                    else {
-                        frameTimer = 0;
-                        currentFrame--;
-                    }
+                    // Resetting to zero drops any time beyond frameTime rather than carrying
+                    // it into the next frame. Each branch steps the frame first, so that a
+                    // wrap sets the frame shown.
+                    frameTimer = 0;
 
                     if (backward == false) {
+                        currentFrame++;
                         sourceRectangle.X += (int)dimentions.X;
 
                         // Wraps when the next cell would cross the texture edge. With a 256-wide
@@ -141,6 +135,7 @@ namespace WellaRia {
                         }
                     }
                     else {
+                        currentFrame--;
                         sourceRectangle.X -= (int)dimentions.X;
 
                         // Width equals dimentions.X, so this is true once X has gone below 0.
