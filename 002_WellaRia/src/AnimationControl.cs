@@ -126,7 +126,8 @@ namespace WellaRia
         private void SortFrame()
         {
             int frameNumber = 0;
-            double previousTime = 0;
+            // Below every keyframe time, so the first keyframes open frame 1.
+            double previousTime = -1;
 
             List<Frame> singleClipFrames = new List<Frame>();
             singleClipFrames.Add(new Frame());
@@ -140,7 +141,7 @@ namespace WellaRia
                     // Keyframes are assumed to be sorted by time. A keyframe whose time is not
                     // later than the previous one is placed in the current frame; for example,
                     // times 0,0,33,33 give frames [empty],[0,1],[2,3] because previousTime starts
-                    // at 0.
+                    // below 0.
                     Keyframe keyframe = animation.Value.Keyframes[i];
 
                     //if keyframe is in frame add it to frame
@@ -169,7 +170,7 @@ namespace WellaRia
                 singleClipFrames.Add(new Frame());
                 // Reset per clip so every clip's frames are numbered from its own start.
                 frameNumber = 0;
-                previousTime = 0;
+                previousTime = -1;
             }
 
             //assign all null so can get deleted
@@ -590,9 +591,9 @@ namespace WellaRia
                 AnimationClip clip = skinningData.AnimationClips[nextClipName];
 
                 //if this is the animation player affected the first time or the animation have stoped
-                if (playerToAffect == 0 || mainAnimationPlayer.Stop == true)
+                if (playerToAffect == 0)
                 {
-                    if (mainAnimationPlayer.CurrentClip != clip)
+                    if (mainAnimationPlayer.CurrentClip != clip || mainAnimationPlayer.Stop == true)
                         SetUpClipChange(playerToAffect, clip, timesToPlay, nextClipName);
                 }
                 else if (playerToAffect == 1)
@@ -611,9 +612,9 @@ namespace WellaRia
                 AnimationClip clip = skinningData.AnimationClips[nextClipName];
 
                 //if this is the animation player affected the first time or the animation have stoped
-                if (playerToAffect == 0 || mainAnimationPlayer.Stop == true)
+                if (playerToAffect == 0)
                 {
-                    if (mainAnimationPlayer.CurrentClip != clip)
+                    if (mainAnimationPlayer.CurrentClip != clip || mainAnimationPlayer.Stop == true)
                         SetUpClipChange(playerToAffect, clip, timesToPlay, nextClipName, frameFrom, frameTo);
                 }
                 else if (playerToAffect == 1)

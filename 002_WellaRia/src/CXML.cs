@@ -41,22 +41,30 @@ namespace WellaRia
 
             // Got to the selected device
             StorageDevice device = Guide.EndShowStorageDeviceSelector(result);
+            // None when the user cancels the selector or no device is there.
+            if (device == null)
+            {
+                pause = false;
+                return;
+            }
 
             // Open a container on the device
             // You can open any folder name you like, but standard is the game name
             StorageContainer container = device.OpenContainer("DalroTor");
+            String file = System.IO.Path.Combine(container.Path, Path);
 
             // Check that user settings exist
 
-            if (!System.IO.File.Exists(Path))
+            if (!System.IO.File.Exists(file))
             {
+                container.Dispose();
                 pause = false;
                 return;
             }
 
 
             //Open stream
-            XmlTextReader XMLreader = new XmlTextReader(Path);
+            XmlTextReader XMLreader = new XmlTextReader(file);
             // With no resolver, external DTDs and entities referenced by the file are not fetched.
             XMLreader.XmlResolver = null;
 

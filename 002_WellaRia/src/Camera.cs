@@ -416,7 +416,7 @@ namespace WellaRia
             Vector3 campos1 = centrePos + TargetCamPos;
             // Mirrors the height across the plane y = waterHeight as y' = 2h − y, e.g. h = 10, y =
             // 500 gives -480. X and Z are kept.
-            campos1.Y = -TargetCamPos.Y + EngineGlobals.waterHeight * 2;
+            campos1.Y = -campos1.Y + EngineGlobals.waterHeight * 2;
 
             Vector3 targetpos = centrePos;
             targetpos.Y = -centrePos.Y + EngineGlobals.waterHeight * 2;

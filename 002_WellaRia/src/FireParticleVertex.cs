@@ -32,8 +32,8 @@ namespace WellaRia
         {
             position = Position;
             textureCoordinate = TextureCoordinate;
-            // Every extra starts at 1, so size and alpha default to 1.
-            extras = Vector4.One;
+            // The sprite size comes from XYScale; extras.X and alpha start at 1.
+            extras = new Vector4(1, XYScale.X, XYScale.Y, 1);
             color = Color;
         }
 

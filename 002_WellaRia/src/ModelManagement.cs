@@ -492,6 +492,7 @@ namespace WellaRia
 
                 if (meshPart2 != null)
                 {
+                    meshPart2.AlphaModel = true;
                     alphaModelParts.Add(meshPart2);
                     modelParts.RemoveAt(i);
                 }
@@ -638,8 +639,9 @@ namespace WellaRia
         }
         /// <summary>
         /// ModelAlpha is on a 0–255 scale. A part below 255 moves to alphaModelParts, and it moves
-        /// back only when it is at 255 and has no alpha texture. For example, a part at 128 goes to
-        /// the alpha list, and once set to 255 without an alpha map it returns to the opaque list.
+        /// back only when it is at 255, has no alpha texture and was not put there by AddAlphaModel.
+        /// For example, a part at 128 goes to the alpha list, and once set to 255 without an alpha
+        /// map it returns to the opaque list.
         /// </summary>
         void SortAlphaModels(ref List<ModelPart> list)
         {
@@ -655,8 +657,8 @@ namespace WellaRia
             for (int i = alphaModelParts.Count - 1; i >= 0; i--)
             {
                 // A part that is fully opaque but has an alpha texture stays in the alpha list, so
-                // texture transparency is still blended.
-                if (alphaModelParts[i].ModelAlpha == 255 && alphaModelParts[i].EffectSettings.alpha == false)
+                // texture transparency is still blended; so does one AddAlphaModel put there.
+                if (alphaModelParts[i].ModelAlpha == 255 && alphaModelParts[i].EffectSettings.alpha == false && alphaModelParts[i].AlphaModel == false)
                 {
                     list.Add(alphaModelParts[i]);
                     alphaModelParts.RemoveAt(i);

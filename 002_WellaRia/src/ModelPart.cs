@@ -58,6 +58,11 @@ namespace WellaRia
             set { worldMatrix = value; }
         }
 
+        /// <summary>
+        /// Set by AddAlphaModel: the part stays in the alpha list even when fully opaque.
+        /// </summary>
+        public bool AlphaModel { get; set; }
+
         public BoundingBox GetMeshBoundingBox()
         {
             return meshBoundingBox;

@@ -141,7 +141,8 @@ namespace WellaRia
             {
                 newSegment.Position = position;
                 newSegment.Radius = DefaultRadius;
-                newSegment.RadiusDirection = new Vector3(-direction.X, direction.Y, direction.Z);
+                // A quarter turn about Y puts the width across the motion.
+                newSegment.RadiusDirection = new Vector3(-direction.Z, direction.Y, direction.X);
                 newSegment.RadiusDirection.Normalize();
             }
             else
@@ -276,7 +277,7 @@ namespace WellaRia
             {
                 Position = position;
                 Radius = radius;
-                RadiusDirection = new Vector3(-velocity.X, velocity.Y, velocity.Z);
+                RadiusDirection = new Vector3(-velocity.Z, velocity.Y, velocity.X);
                 if (RadiusDirection.LengthSquared() > 0)
                     RadiusDirection.Normalize();
             }

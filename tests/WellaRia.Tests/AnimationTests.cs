@@ -117,9 +117,9 @@ namespace WellaRia.Tests
             Assert.NotNull(control.SecondAnimationPlayer);
             Assert.Equal(3, control.NumberOfBones);
             Assert.Equal("Body", control.GetInstanceModel().modelParts[0].Meshname);
-            // Keyframes that share a time of a thirtieth of a second fall in one frame.
+            // Frame 0 is empty; keyframes that share a time of a thirtieth of a second fall in one frame.
             foreach (var clip in new[] { ("Walk", 4), ("Wave", 5) })
-                Assert.Equal(Enumerable.Range(0, clip.Item2).Select(k => new[] { 3 * k, 3 * k + 1, 3 * k + 2 }),
+                Assert.Equal(Enumerable.Range(-1, clip.Item2 + 1).Select(k => k < 0 ? new int[0] : new[] { 3 * k, 3 * k + 1, 3 * k + 2 }),
                              control.Frames[clip.Item1].Select(f => f.KeyFrameNumber.ToArray()));
 
             AnimationControl fromModel = new AnimationControl(EngineResources.content.Load<Model>("Hero"), EngineResources.content);
@@ -145,8 +145,8 @@ namespace WellaRia.Tests
             AssertNear(new Vector3(0, 1, 5), Joint(main, 2));
             Assert.Equal(6, main.CurrentKeyFrame);
 
-            // Frames 1 to 2 are keyframes 3 to 6; the range runs from 100 ms to the 300 ms frame.
-            Assert.True(control.SetClip(1, "Walk", 0, 1, 2));
+            // Frames 2 to 3 are keyframes 3 to 6; the range runs from 100 ms to the 300 ms frame.
+            Assert.True(control.SetClip(1, "Walk", 0, 2, 3));
             Assert.Equal((3, 6, Ms(100)), (control.SecondAnimationPlayer.KeyFrameFrom, control.SecondAnimationPlayer.KeyFrameTo, control.SecondAnimationPlayer.CurrentTime));
             control.ForceClip(0, "Walk", 0, 3, 6);
             Assert.Equal(new[] { Ms(200), Ms(100), Ms(200) }, Collect(3, () => control.Update(Frame(100), Matrix.Identity, 1), () => main.CurrentTime));
@@ -259,7 +259,7 @@ namespace WellaRia.Tests
             AssertNear(new Vector3(0, 2, 10), Joint(control.MainAnimationPlayer, 2));
             Assert.Equal(("Walk", Ms(30)), (first[0].currentClipName, first[0].currentTime));
 
-            Assert.True(control.SetClip(1, "Walk", 0, 1, 2, first));
+            Assert.True(control.SetClip(1, "Walk", 0, 2, 3, first));
             Assert.Same(first, control.GetPointsInAnimation(first, false));
             Assert.Equal(3, first[1].keyFrameFrom);
         }

@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
 namespace WellaRia.Tests
@@ -14,12 +16,13 @@ namespace WellaRia.Tests
 
         static readonly string[][] Expected = { new[] { "120", "Ann" }, new[] { "90", "Bob" } };
 
+        /// <summary>Saves the file in the game's storage container; LoadData finds it there by name.</summary>
         string Xml(string name, string text)
         {
-            Directory.CreateDirectory(Root);
-            string path = Path.Combine(Root, name);
-            File.WriteAllText(path, text);
-            return path;
+            StorageDevice.RootDirectory = Root;
+            Directory.CreateDirectory(Path.Combine(Root, "DalroTor"));
+            File.WriteAllText(Path.Combine(Root, "DalroTor", name), text);
+            return name;
         }
 
         /// <summary>LoadData, failing the test rather than spinning for ever.</summary>
@@ -44,10 +47,20 @@ namespace WellaRia.Tests
         }
 
         [Fact]
-        public void AMissingFileGivesNoRecordsEvenAfterAnotherFile()
+        public void AMissingFileOrNoDeviceGivesNoRecordsEvenAfterAnotherFile()
         {
             Load(Xml("scores.xml", Indented));
-            Assert.Empty(Load(Path.Combine(Root, "missing.xml")));
+            Assert.Empty(Load("missing.xml"));
+
+            Guide.StorageDeviceAvailable = false;
+            try
+            {
+                Assert.Empty(Load("scores.xml"));
+            }
+            finally
+            {
+                Guide.StorageDeviceAvailable = true;
+            }
         }
 
         [Fact]

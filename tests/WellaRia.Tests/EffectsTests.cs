@@ -114,11 +114,13 @@ namespace WellaRia.Tests
             for (int i = 5; i < 83; i += 2)
                 Assert.True(v[i].Color.A < v[i - 2].Color.A && v[i].Color == v[i + 1].Color);
 
-            ribbon.Position = new Vector3(0, 0, 10);
+            // Moving along X, the head spreads across the motion, along Z.
+            ribbon.Position = new Vector3(10, 0, 0);
             ribbon.Update(EngineResources.gameTime);
             ribbon.Update(EngineResources.gameTime);
             v = DrawRibbon(ribbon);
-            Assert.Equal(new[] { 19.75f, 0.25f, 19.5f, 0.5f, 0, 0 }, v.Skip(3).Take(6).Select(x => x.Position.Z));
+            Assert.Equal(new[] { 9.75f, -9.75f, 9.5f, -9.5f, 0, 0 }, v.Skip(3).Take(6).Select(x => x.Position.Z));
+            Assert.Equal(new[] { 10f, 10, 10, 10, 0, 0 }, v.Skip(3).Take(6).Select(x => x.Position.X));
 
             ribbon.ResetVertices(new Vector3(5, 5, 5));
             Assert.All(DrawRibbon(ribbon).Skip(3), x => Assert.Equal(new Vector3(5, 5, 5), x.Position));

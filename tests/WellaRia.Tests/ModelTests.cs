@@ -210,7 +210,9 @@ namespace WellaRia.Tests
             Assert.Equal(new[] { "Wall" }, models.alphaModelParts.Select(p => p.Mesh.Name));
             Assert.Equal(7, models.ModelParts.Count);
 
+            // Parts added by name stay in the alpha list through the next sort, though fully opaque.
             models.AddAlphaModel("Door");
+            models.Begin(Matrix.Identity, View, "Lit");
             Assert.Equal(new[] { "Wall", "DoorFrame", "DungeonDoor" }, models.alphaModelParts.Select(p => p.Mesh.Name));
         }
 

@@ -14,14 +14,16 @@ namespace Microsoft.Xna.Framework.Storage
 
         public StorageContainer OpenContainer(string titleName)
         {
-            Directory.CreateDirectory(Path.Combine(RootDirectory, titleName));
-            return new StorageContainer();
+            return new StorageContainer(Directory.CreateDirectory(Path.Combine(RootDirectory, titleName)).FullName);
         }
     }
 
     public class StorageContainer : IDisposable
     {
-        internal StorageContainer() { }
+        internal StorageContainer(string path) { Path = path; }
+
+        /// <summary>The container's folder.</summary>
+        public string Path { get; }
 
         public void Dispose() { }
     }
