@@ -380,7 +380,7 @@ namespace WellaRia
         public void Update(GameTime gameTime, Matrix rootTransform, int speed)
         {
             // A zero slowDown means every call advances the animation, with speed passes.
-            Update(gameTime.ElapsedGameTime, true, rootTransform, new TimeSpan(0, 0, 0, 0, 0), gameTime, false, false, null, null, false, speed);
+            Update(gameTime.ElapsedGameTime, true, rootTransform, TimeSpan.Zero, gameTime, false, false, null, null, false, speed);
         }
 
         public void Update(GameTime gameTime, Matrix rootTransform, TimeSpan slowDown)
@@ -390,7 +390,7 @@ namespace WellaRia
 
         public void Update(GameTime gameTime, Matrix rootTransform, int speed, PointInAnimation[] pointsInAnimation)
         {
-            Update(gameTime.ElapsedGameTime, true, rootTransform, new TimeSpan(0, 0, 0, 0, 0), gameTime, false, false, null, null, false, speed, pointsInAnimation);
+            Update(gameTime.ElapsedGameTime, true, rootTransform, TimeSpan.Zero, gameTime, false, false, null, null, false, speed, pointsInAnimation);
         }
 
         //stop the animation in the current position

@@ -11,9 +11,7 @@ namespace WellaRia
         {
             // All stream parsing is delegated to the model constructor, which must consume exactly
             // what the writer wrote.
-            AnimationInstancedModel ouput = new AnimationInstancedModel(input);
-
-            return ouput;
+            return new AnimationInstancedModel(input);
         }
     }
 }

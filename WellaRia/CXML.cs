@@ -27,7 +27,7 @@ namespace WellaRia
             Data = new List<String[]>();
 
             pause = true;
-            IAsyncResult result = Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, new AsyncCallback(EndShowStorageDeviceSelector), null);
+            Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, new AsyncCallback(EndShowStorageDeviceSelector), null);
             while (pause) ;
 
             return Data;

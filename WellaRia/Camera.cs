@@ -227,7 +227,7 @@ namespace WellaRia
             Position = StartPosition[camIndex];
             ViewMatrix = Matrix.CreateLookAt(Position, Vector3.Zero, Vector3.Up);
 
-            AspectRatio = (float)(GraphicsDevice.Viewport.Width / (float)GraphicsDevice.Viewport.Height);
+            AspectRatio = GraphicsDevice.Viewport.Width / (float)GraphicsDevice.Viewport.Height;
             ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(
                 MathHelper.ToRadians(45), AspectRatio, 1, 20000);
 
@@ -375,8 +375,7 @@ namespace WellaRia
         public void Update(Vector3[] Players, Vector3 BuildCameraPosition)
         {
 
-            Vector3 TargetViewPos = Vector3.Zero,
-                    TargetCamPos = Vector3.Zero;
+            Vector3 TargetCamPos = Vector3.Zero;
 
             // Runs before this frame's view is built, so the rays start from the previous frame's
             // Position.
@@ -421,10 +420,6 @@ namespace WellaRia
             Vector3 targetpos = centrePos;
             targetpos.Y = -centrePos.Y + EngineGlobals.waterHeight * 2;
 
-            Vector3 upVec=Vector3.Transform(new Vector3(1.0f, 0.0f, 0.0f), Matrix.Identity);
-
-            Vector3.Cross(upVec, targetpos - campos1);
-
             ReflectionViewMatrix = Matrix.CreateLookAt(campos1, targetpos, Vector3.Up);
         }
 
@@ -435,7 +430,6 @@ namespace WellaRia
         /// </summary>
         private void CheckViewIntersection(Vector3[] Players)
         {
-            Vector3 Direction = Vector3.Zero;
             float transparencyDegree = 5.0f;
 
             for (int i = 0; i < modelParts.Count; i++)
@@ -488,9 +482,7 @@ namespace WellaRia
         /// </summary>
         public void MergeModelsBoundingBox(ModelPart current, IEnumerable<ModelPart> list)
         {
-            BoundingBox merged, element;
-            element = current.GetMeshBoundingBox();
-            merged = element;
+            BoundingBox merged = current.GetMeshBoundingBox();
 
             foreach (ModelPart part in list)
             {

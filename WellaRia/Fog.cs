@@ -135,8 +135,8 @@ namespace WellaRia
                 }
                 //updatesposition of each vertex
                 Vector3 DirectionVector = Vector3.Zero;
-                DirectionVector.X = -(float)Math.Sin((double)direction[i].angle);
-                DirectionVector.Z = -(float)Math.Cos((double)direction[i].angle);
+                DirectionVector.X = -(float)Math.Sin(direction[i].angle);
+                DirectionVector.Z = -(float)Math.Cos(direction[i].angle);
                 // Angle is 90 degrees for every particle, so sin gives 1 and cos gives about 0:
                 // each Update moves a particle about 0.25 units toward -X with no Z drift.
                 fogList[i].Position += DirectionVector / 4f;

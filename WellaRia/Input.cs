@@ -184,7 +184,7 @@ namespace WellaRia
             {
                 // Adds elapsed milliseconds while down; for example with a 500 ms threshold and 16
                 // ms frames it returns true about every 32nd frame.
-                buttonHeldTimes[(Int32)gamePadButtons] += (float)EngineResources.gameTime.ElapsedGameTime.Milliseconds;
+                buttonHeldTimes[(Int32)gamePadButtons] += EngineResources.gameTime.ElapsedGameTime.Milliseconds;
             }
             else
             {

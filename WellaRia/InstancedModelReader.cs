@@ -11,9 +11,7 @@ namespace WellaRia
         {
             // The model constructor reads its own fields from the stream, so the format is defined
             // there.
-            InstancedModel ouput = new InstancedModel(input);
-
-            return ouput;
+            return new InstancedModel(input);
         }
     }
 }

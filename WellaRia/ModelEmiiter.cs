@@ -19,8 +19,7 @@ namespace WellaRia
         {
             for (int i = 0; i < numberOfParticles; i++)
             {
-                ModelParticle dude = new ModelParticle(model);
-                deadParticles.Add(dude);
+                deadParticles.Add(new ModelParticle(model));
             }
         }
 

@@ -1161,7 +1161,6 @@ namespace WellaRia
                 return;
             foreach (InstancedModelPart pi in InstancedModel.modelParts)
             {
-                string uriTarget = pi.meshName + textureNameSuffix;
                 // Every part is given this instance's effect before it draws, so an effect set on
                 // a part elsewhere is overwritten.
                 pi.Effect = this.effect;

@@ -21,8 +21,7 @@ namespace WellaRia
         public Vector3 Position
         {
             get { return position; }
-            // A copy is stored.
-            set { position = new Vector3(value.X, value.Y, value.Z); }
+            set { position = value; }
         }
 
         /// <summary>
@@ -66,7 +65,7 @@ namespace WellaRia
         /// <param name="pos">Position to start the ribbon trail at.</param>
         public RibbonTrail(Vector3 pos)
         {
-            position = new Vector3(pos.X, pos.Y, pos.Z);
+            position = pos;
             segments = new LinkedList<RibbonSegment>();
             startColor = new Color(255, 255, 255, 255);
             // The end color has zero alpha, so the oldest segment is fully transparent.
@@ -83,7 +82,6 @@ namespace WellaRia
             Vector3 shipRadius = new Vector3(-DefaultRadius, 0, 0);
             // Three leading vertices plus a top and bottom vertex per segment: 40 * 2 + 3 = 83.
             vertices = new VertexPositionColor[RibbonLength * 2 + 3];
-            Vector3 CameraViewPoint = new Vector3(100, 0, 0);
 
             // All three leading vertices share one position, so the first two strip triangles have
             // no area.
@@ -178,16 +176,15 @@ namespace WellaRia
         {
             // Vertices are only rebuilt here, so Update changes nothing on screen until the next
             // Draw.
-            Vector3 newPos = new Vector3(position.X, position.Y, position.Z);
             Vector3 shipRadius = new Vector3(-DefaultRadius, 0, 0);
-            vertices[0].Position = newPos + shipRadius;
+            vertices[0].Position = position + shipRadius;
             vertices[0].Color = Color.Red; 
 
-            vertices[1].Position = newPos + shipRadius;
+            vertices[1].Position = position + shipRadius;
             vertices[1].Color = Color.Yellow;
 
             // Overwrite the last position to close off the triangle strip and clear it out.
-            vertices[2].Position = newPos + shipRadius;
+            vertices[2].Position = position + shipRadius;
             vertices[2].Color = Color.Green;
 
             // Segment vertices start after the three leading ones.
@@ -253,8 +250,7 @@ namespace WellaRia
                 {
                     // Top and bottom sit Radius away on either side of Position along
                     // RadiusDirection.
-                    Vector3 a = Position + RadiusDirection * Radius;
-                    return new Vector3(a.X, a.Y, a.Z);
+                    return Position + RadiusDirection * Radius;
                 }
             }
 
@@ -262,8 +258,7 @@ namespace WellaRia
             {
                 get
                 {
-                    Vector3 a = Position - RadiusDirection * Radius;
-                    return new Vector3(a.X, a.Y, a.Z);
+                    return Position - RadiusDirection * Radius;
                 }
             }
 

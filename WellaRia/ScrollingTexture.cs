@@ -46,10 +46,6 @@ namespace WellaRia
         {
             texture = content.Load<Texture2D>(fileName);
 
-            Viewport viewport = EngineResources.graphicsDevice.Viewport;
-
-            int screenHeight = viewport.Height;
-
             screenWidth = EngineResources.graphicsDevice.Viewport.Width;
 
 
