@@ -167,10 +167,10 @@ namespace WellaRia
            
 
            
-            Vector3 temp = EngineResources.camera.Position;
+            Vector3 cameraPos = EngineResources.camera.Position;
 
-            Vector3 ab = SceneSphere.Center;
-            Rot = (float)Math.Atan2((ab.X - temp.X), (ab.Z - temp.Z));
+            Vector3 sceneCentre = SceneSphere.Center;
+            Rot = (float)Math.Atan2((sceneCentre.X - cameraPos.X), (sceneCentre.Z - cameraPos.Z));
             // Maps Atan2's (-π, π] result onto [0, 2π): a negative Rot gains 2π, so -π/2 → 3π/2,
             // and 0 stays 0.
             if (Rot < 0)
@@ -412,15 +412,15 @@ namespace WellaRia
             cameraFrustum.Matrix = ViewMatrix * ProjectionMatrix;
 
             // Reflection matrix
-            Vector3 campos1 = centrePos + TargetCamPos;
+            Vector3 reflectedCamPos = centrePos + TargetCamPos;
             // Mirrors the height across the plane y = waterHeight as y' = 2h − y, e.g. h = 10, y =
             // 500 gives -480. X and Z are kept.
-            campos1.Y = -campos1.Y + EngineGlobals.waterHeight * 2;
+            reflectedCamPos.Y = -reflectedCamPos.Y + EngineGlobals.waterHeight * 2;
 
             Vector3 targetpos = centrePos;
             targetpos.Y = -centrePos.Y + EngineGlobals.waterHeight * 2;
 
-            ReflectionViewMatrix = Matrix.CreateLookAt(campos1, targetpos, Vector3.Up);
+            ReflectionViewMatrix = Matrix.CreateLookAt(reflectedCamPos, targetpos, Vector3.Up);
         }
 
         /// <summary>

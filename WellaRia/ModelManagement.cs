@@ -286,22 +286,22 @@ namespace WellaRia
                 {
                     // The false argument asks for a substring match, so a short key such as "Door"
                     // also picks up "DungeonDoor" and "DoorFrame".
-                    ModelPart meshPart2 = GetMesh(textureString, i, false);
+                    ModelPart meshPart = GetMesh(textureString, i, false);
 
-                    if (meshPart2 != null)
+                    if (meshPart != null)
                     {
-                        meshPart2.EffectSettings = set;
+                        meshPart.EffectSettings = set;
                     }
                 }
                 if (inMod != null)
                 {
                     for (int i = 0; i < inMod.modelParts.Count; i++)
                     {
-                        InstancedModelPart meshPart2 = GetInstanceMesh(textureString, i, false);
+                        InstancedModelPart meshPart = GetInstanceMesh(textureString, i, false);
 
-                        if (meshPart2 != null)
+                        if (meshPart != null)
                         {
-                            meshPart2.EffectSettings = set;
+                            meshPart.EffectSettings = set;
                         }
                     }
                 }
@@ -309,11 +309,11 @@ namespace WellaRia
                 {
                     for (int i = 0; i < animationInstancedModel.modelParts.Count; i++)
                     {
-                        AnimationInstancedModelPart meshPart2 = GetAnimInstanceMesh(textureString, i, false);
+                        AnimationInstancedModelPart meshPart = GetAnimInstanceMesh(textureString, i, false);
 
-                        if (meshPart2 != null)
+                        if (meshPart != null)
                         {
-                            // Assigns through the index rather than through meshPart2; both refer
+                            // Assigns through the index rather than through meshPart; both refer
                             // to the same element, because the lookup only returns that entry or
                             // null.
                             animationInstancedModel.modelParts[i].EffectSettings = set;
@@ -379,11 +379,11 @@ namespace WellaRia
                 textureDictionary.Add(filenames[0], set);
                 for (int i = modelParts.Count - 1; i >= 0; i--)
                 {
-                    ModelPart meshPart2 = GetMesh(filenames[0], i, false);
+                    ModelPart meshPart = GetMesh(filenames[0], i, false);
 
-                    if (meshPart2 != null)
+                    if (meshPart != null)
                     {
-                        meshPart2.EffectSettings = set;
+                        meshPart.EffectSettings = set;
                     }
                 }
                 if (inMod != null)
@@ -391,11 +391,11 @@ namespace WellaRia
                     for (int i = 0; i < inMod.modelParts.Count; i++)
                     {
 
-                        InstancedModelPart meshPart2 = GetInstanceMesh(filenames[0], i, false);
+                        InstancedModelPart meshPart = GetInstanceMesh(filenames[0], i, false);
 
-                        if (meshPart2 != null)
+                        if (meshPart != null)
                         {
-                            meshPart2.EffectSettings = set;
+                            meshPart.EffectSettings = set;
                         }
                     }
                 }
@@ -403,9 +403,9 @@ namespace WellaRia
                 {
                     for (int i = 0; i < animationInstancedModel.modelParts.Count; i++)
                     {
-                        AnimationInstancedModelPart meshPart2 = GetAnimInstanceMesh(filenames[0], i, false);
+                        AnimationInstancedModelPart meshPart = GetAnimInstanceMesh(filenames[0], i, false);
 
-                        if (meshPart2 != null)
+                        if (meshPart != null)
                         {
                             animationInstancedModel.modelParts[i].EffectSettings = set;
 
@@ -437,21 +437,21 @@ namespace WellaRia
                             textureDictionary.Add(m.Key, m.Value);
                             for (int i = modelParts.Count - 1; i >= 0; i--)
                             {
-                                ModelPart meshPart2 = GetMesh(m.Key, i, false);
+                                ModelPart meshPart = GetMesh(m.Key, i, false);
 
-                                if (meshPart2 != null)
+                                if (meshPart != null)
                                 {
-                                    meshPart2.EffectSettings = m.Value;
+                                    meshPart.EffectSettings = m.Value;
                                 }
                             }
                             if (inMod != null)
                             {
                                 for (int i = 0; i < inMod.modelParts.Count; i++)
                                 {
-                                    InstancedModelPart meshPart2 = GetInstanceMesh(m.Key, i, false);
-                                    if (meshPart2 != null)
+                                    InstancedModelPart meshPart = GetInstanceMesh(m.Key, i, false);
+                                    if (meshPart != null)
                                     {
-                                        meshPart2.EffectSettings = m.Value;
+                                        meshPart.EffectSettings = m.Value;
                                     }
                                 }
                             }
@@ -459,9 +459,9 @@ namespace WellaRia
                             {
                                 for (int i = 0; i < animationInstancedModel.modelParts.Count; i++)
                                 {
-                                    AnimationInstancedModelPart meshPart2 = GetAnimInstanceMesh(m.Key, i, false);
+                                    AnimationInstancedModelPart meshPart = GetAnimInstanceMesh(m.Key, i, false);
 
-                                    if (meshPart2 != null)
+                                    if (meshPart != null)
                                     {
                                         animationInstancedModel.modelParts[i].EffectSettings = m.Value;
 
@@ -488,12 +488,12 @@ namespace WellaRia
             // yet. Every part whose name contains modelName is moved, not just the first.
             for (int i = modelParts.Count - 1; i >= 0; i--)
             {
-                ModelPart meshPart2 = GetMesh(modelName, i, false);
+                ModelPart meshPart = GetMesh(modelName, i, false);
 
-                if (meshPart2 != null)
+                if (meshPart != null)
                 {
-                    meshPart2.AlphaModel = true;
-                    alphaModelParts.Add(meshPart2);
+                    meshPart.AlphaModel = true;
+                    alphaModelParts.Add(meshPart);
                     modelParts.RemoveAt(i);
                 }
 

@@ -288,17 +288,17 @@ namespace WellaRia
 
         public void GamerJoinedEventHandler(object sender, GamerJoinedEventArgs e)
         {
-            NetworkPlayer dude = new NetworkPlayer(e.Gamer);
+            NetworkPlayer player = new NetworkPlayer(e.Gamer);
 
-            dude.IsActive = false;
-            dude.IsLocal = e.Gamer.IsLocal;
+            player.IsActive = false;
+            player.IsLocal = e.Gamer.IsLocal;
             // The NetworkPlayer is stored in the gamer's Tag so later code can reach it from any
             // NetworkGamer. It starts inactive.
-            e.Gamer.Tag = dude;
+            e.Gamer.Tag = player;
 
             if (gamerJoinedDel != null)
             {
-                gamerJoinedDel(dude, e.Gamer);
+                gamerJoinedDel(player, e.Gamer);
             }
 
         }

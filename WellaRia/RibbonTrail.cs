@@ -188,7 +188,7 @@ namespace WellaRia
             vertices[2].Color = Color.Green;
 
             // Segment vertices start after the three leading ones.
-            int num = 3;
+            int vertexIndex = 3;
             int ribbonLen = 1;
 
             // This is to get the ribbon to vanish the further back it goes
@@ -209,11 +209,11 @@ namespace WellaRia
                 Color c = new Color(lerp);
 
                 // Setup the ribbon shape. Begins at the generic ship and ends at the goal
-                vertices[num].Position = seg.TopPoint;
-                vertices[num].Color = c; 
-                vertices[num + 1].Position = seg.BottomPoint;
-                vertices[num + 1].Color = c;
-                num += 2;
+                vertices[vertexIndex].Position = seg.TopPoint;
+                vertices[vertexIndex].Color = c; 
+                vertices[vertexIndex + 1].Position = seg.BottomPoint;
+                vertices[vertexIndex + 1].Color = c;
+                vertexIndex += 2;
                 ribbonLen++;
             }
         }
