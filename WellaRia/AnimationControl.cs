@@ -655,13 +655,13 @@ namespace WellaRia
         /// <summary>
         /// Arms a blended change; Update reads these fields and completes it once blend runs down.
         /// </summary>
-        private void SetUpClipChange(int playerToAffect, AnimationClip clip, int timesToPlay, string clipName, int frameFrom, int fameTo)
+        private void SetUpClipChange(int playerToAffect, AnimationClip clip, int timesToPlay, string clipName, int frameFrom, int frameTo)
         {
             animationPlayerToAffect = playerToAffect;
             timesToPlayTheAnimation = timesToPlay;
             changingClip = true;
 
-            mergeAnimationPlayer.StartClip(clip, timesToPlay, clipName, frameFrom, fameTo);
+            mergeAnimationPlayer.StartClip(clip, timesToPlay, clipName, frameFrom, frameTo);
         }
 
         private void SetUpClipChange(int playerToAffect, AnimationClip clip, int timesToPlay, string clipName)
